@@ -184,7 +184,7 @@ public class Bomb : MonoBehaviour
 			}
 
 			FXManager.instance.CreateFX(FXManager.FXType.SuckerShipHit, xForm.position, Quaternion.identity);
-			AudioManager.instance.PlaySoundEffect(AudioManager.SoundType.explosion, xForm.position);
+			AudioManager.instance.PlaySoundEffect(AudioManager.SoundType.Explosion, xForm.position);
 			FXManager.instance.CreateFX(FXManager.FXType.Explosion, xForm.position, xForm.rotation);
 
 			bombSprite.enabled = false;

@@ -108,21 +108,21 @@ public class CharacterScreen : MonoBehaviour
 		var characterIndex = GameData.GetCharacter();
 		CharacterSelection.instance.SelectIndexedCharacter(characterIndex);
 		HUDManager.instance.GoToScreen (HUDManager.Screen.Start);
-		AudioManager.instance.PlaySoundEffect (AudioManager.SoundType.Menu_Select);
+		AudioManager.instance.PlaySoundEffect (AudioManager.SoundType.UI_Select);
 	}
 
 	void OnNextClicked ()
 	{
 		CharacterSelection.instance.SelectNextCharacter ();
 		UpdateState ();
-		AudioManager.instance.PlaySoundEffect (AudioManager.SoundType.Menu_Tick);
+		AudioManager.instance.PlaySoundEffect (AudioManager.SoundType.UI_Click);
 	}
 
 	void OnPrevClicked ()
 	{
 		CharacterSelection.instance.SelectPreviousCharacter ();
 		UpdateState ();
-		AudioManager.instance.PlaySoundEffect (AudioManager.SoundType.Menu_Tick);
+		AudioManager.instance.PlaySoundEffect (AudioManager.SoundType.UI_Click);
 	}
 
 	void OnBuyClicked()

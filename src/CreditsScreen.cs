@@ -18,7 +18,7 @@ public class CreditsScreen : MonoBehaviour {
 	}
 
 	void OnBackClicked(){
-		AudioManager.instance.PlaySoundEffect(AudioManager.SoundType.Menu_Select);
+		AudioManager.instance.PlaySoundEffect(AudioManager.SoundType.UI_Select);
 		// Returns to whichever screen opened the credits. Escape does the same.
 		HUDManager.instance.GoToScreen(HUDManager.instance.GetPreviousScreen());
 	}

@@ -73,7 +73,7 @@ public class GameOverScreen : MonoBehaviour
 		});
 		transform.Find("SettingsButton").GetComponent<Button>().onClick.AddListener(() => {
 			HUDManager.instance.GoToScreen(HUDManager.Screen.Settings);
-			AudioManager.instance.PlaySoundEffect(AudioManager.SoundType.Menu_Tick);
+			AudioManager.instance.PlaySoundEffect(AudioManager.SoundType.UI_Click);
 		});
 		var buttonBGRoot = transform.Find("ButtonBG");
 
@@ -110,11 +110,11 @@ public class GameOverScreen : MonoBehaviour
 
 		prizeButton.onClick.AddListener(() => {
 			HUDManager.instance.GoToScreen(HUDManager.Screen.Prize);
-			AudioManager.instance.PlaySoundEffect(AudioManager.SoundType.Menu_Tick);
+			AudioManager.instance.PlaySoundEffect(AudioManager.SoundType.UI_Click);
 		});
 		presentButton.onClick.AddListener(() => {
 			CollectPresent();
-			AudioManager.instance.PlaySoundEffect(AudioManager.SoundType.Menu_Tick);
+			AudioManager.instance.PlaySoundEffect(AudioManager.SoundType.UI_Click);
 		});
 		
 		leaderboardButton = transform.Find("LeaderboardButton").GetComponent<Button>();
@@ -167,9 +167,9 @@ public class GameOverScreen : MonoBehaviour
 
 		// Rewards of 75 and 100 get the pop sound.
 		if (reward > 50) {
-			AudioManager.instance.PlaySoundEffect(AudioManager.SoundType.Toast_Pop);
+			AudioManager.instance.PlaySoundEffect(AudioManager.SoundType.CoinLarge);
 		} else {
-			AudioManager.instance.PlaySoundEffect(AudioManager.SoundType.Token_Collect);
+			AudioManager.instance.PlaySoundEffect(AudioManager.SoundType.TokenPickup);
 		}
 
 		presentTextReward.text = "You got " + reward;
@@ -198,7 +198,7 @@ public class GameOverScreen : MonoBehaviour
 			GameData.AddTokens(20);
 			GameData.Save();
 			Refresh();
-			AudioManager.instance.PlaySoundEffect(AudioManager.SoundType.Token_Collect);
+			AudioManager.instance.PlaySoundEffect(AudioManager.SoundType.TokenPickup);
 		}
 		else
 		{

@@ -35,7 +35,8 @@ public class GameScreen : MonoBehaviour
 
 	RectTransform canvasRect;
 
-	int lastScore;
+	// -1 so the first Update fills in the score and level labels.
+	int lastScore = -1;
 
 	void Awake ()
 	{
@@ -131,7 +132,7 @@ public class GameScreen : MonoBehaviour
 			DisplayWaterChange("+" + 50);
 			WaterVolume.instance.ReturnWater(50, 50);
 			
-			AudioManager.instance.PlaySoundEffect(AudioManager.SoundType.Pickup_Water, Vector3.zero);
+			AudioManager.instance.PlaySoundEffect(AudioManager.SoundType.WaterPickup, Vector3.zero);
 			
 			FXManager.instance.CreateFX(FXManager.FXType.WaterPickup, Vector3.zero, Quaternion.identity);
 			
@@ -199,6 +200,7 @@ public class GameScreen : MonoBehaviour
 		if (lastScore != score) {
 			scoreLabel.text = score.ToString ();
 			lastScore = score;
+			UpdateLevelInfo ();
 		}
 		tokensLabel.text = GameData.playerTokens.ToString ();
 

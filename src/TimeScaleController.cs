@@ -1,0 +1,37 @@
+using UnityEngine;
+
+/// <summary>
+/// Slow motion for slowDuration seconds of real time.
+/// </summary>
+public class TimeScaleController : MonoBehaviour
+{
+	public static TimeScaleController instance;
+
+	public bool timescaling;
+	public float slowTimeScale = 0.5f;
+	public float slowDuration = 10f;
+	float endTime;
+
+	void Awake()
+	{
+		instance = this;
+	}
+
+	public void TimeScale()
+	{
+		timescaling = true;
+		Time.timeScale = slowTimeScale;
+		endTime = Time.unscaledTime + slowDuration;
+		AudioManager.instance.PlaySoundEffect(AudioManager.SoundType.TimeDown);
+		Armory.instance.ActivatePowerupTimer(Armory.PowerupType.TimeScale, slowDuration);
+	}
+
+	void Update()
+	{
+		if (timescaling && Time.unscaledTime >= endTime) {
+			timescaling = false;
+			Time.timeScale = 1f;
+			AudioManager.instance.PlaySoundEffect(AudioManager.SoundType.TimeUp);
+		}
+	}
+}
