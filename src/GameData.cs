@@ -523,6 +523,7 @@ public class GameData{
 		playerLevel             = 0;
 		powerupCount            = new int[NUM_POWERUPS] { POWERUP_COUNT_DEFAULT, POWERUP_COUNT_DEFAULT, POWERUP_COUNT_DEFAULT, POWERUP_COUNT_DEFAULT };
 		highScore               = 0;
+		topWave                 = 0;
 		highScoreBeat           = false;
 		characterIndex          = DEFAULT_CHARACTER;
 		backgroundIndex         = DEFAULT_CHARACTER;
