@@ -188,6 +188,12 @@ public class BeamLazer : MonoBehaviour
 		if (Input.touchCount > 0)
 		{
 			Touch touch = Input.GetTouch(0);
+			// Recoil is pushed on every frame that damage is due, before ProcessAttack resets the
+			// timer.
+			if (nextBeamDamage < Time.unscaledTime)
+			{
+				FiringRecoil.instance.AddForce();
+			}
 			if (touch.phase == TouchPhase.Began)
 			{
 				GameManager.instance.lastTouchTime = Time.time;
@@ -233,13 +239,6 @@ public class BeamLazer : MonoBehaviour
 				beamSmoke.Stop();
 				beamRenderer.gameObject.SetActive(false);
 				beamOn = false;
-			}
-
-			// Recoil is pushed on every frame that damage is due, before ProcessAttack resets the
-			// timer.
-			if (nextBeamDamage < Time.unscaledTime)
-			{
-				FiringRecoil.instance.AddForce();
 			}
 		}
 
