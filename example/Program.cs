@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
@@ -14,6 +15,8 @@ static class Program
 
 	static void Main()
 	{
+		// A new device folder each run, so every run starts as a first game with full power-up stock.
+		Application.persistentDataPath = Directory.CreateTempSubdirectory("water-tank-").FullName;
 		Screen.SetResolution(1920, 1080, true);
 		SceneManager.RegisterScene(MainScene.sceneName, MainScene.Build);
 		SceneManager.LoadScene(MainScene.sceneName);
@@ -28,6 +31,7 @@ static class Program
 		}
 		Print(frame);
 		Console.WriteLine(GameManager.gameOver ? "Game over." : "Frame limit reached.");
+		Directory.Delete(Application.persistentDataPath, true);
 	}
 
 	/// <summary>
