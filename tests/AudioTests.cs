@@ -6,9 +6,6 @@ using S = AudioManager.SoundType;
 
 public class AudioTests
 {
-	static AudioSource[] Sources => GameObject.Find("Audio").GetComponentsInChildren<AudioSource>();
-	static AudioSource Src(string clip) => Sources.FirstOrDefault(s => s.clip?.name == clip);
-
 	static void Restart()
 	{
 		Engine.Reset();
@@ -34,13 +31,13 @@ public class AudioTests
 	public void OnlyConfiguredTypesPlayFromEitherEndOfTheRange()
 	{
 		TestScene.Load();
-		int playing = Sources.Count(s => s.isPlaying);
+		int playing = TestScene.Sounds.Count(s => s.isPlaying);
 		foreach (var t in new[] { S.None, (S)30, (S)200 }) AudioManager.instance.PlaySoundEffect(t);
-		Assert.Equal(playing, Sources.Count(s => s.isPlaying));
+		Assert.Equal(playing, TestScene.Sounds.Count(s => s.isPlaying));
 		AudioManager.instance.PlaySoundEffect(S.UI_Button_Forward);
 		AudioManager.instance.PlaySoundEffect(S.SpungeDie);
-		Assert.True(Src("UI_Button_Forward").isPlaying);
-		Assert.True(Src("SpungeDie").isPlaying);
+		Assert.True(TestScene.Sound("UI_Button_Forward").isPlaying);
+		Assert.True(TestScene.Sound("SpungeDie").isPlaying);
 	}
 
 	[Fact]
@@ -50,14 +47,14 @@ public class AudioTests
 		var pool = AudioSourcePool.instance;
 		TestScene.Step(7.5f);
 		pool.Play(new AudioClip("w", 1), 1, 1, Vector3.zero, false, true, 0.5f, 1);
-		Assert.Equal(0.875f, Src("w").pitch, 0.01f);
+		Assert.Equal(0.875f, TestScene.Sound("w").pitch, 0.01f);
 		for (int i = 0; i <= 16; i++) pool.Play(new AudioClip("c" + i, 1), 1, 1.2f, Vector3.zero, i < 16, false, 0.5f, 1);
-		Assert.Null(Src("c0"));
-		Assert.Equal(16, Sources.Select(s => s.clip.name).Distinct().Count());
-		Assert.Equal(0f, Src("c2").spatialBlend);
+		Assert.Null(TestScene.Sound("c0"));
+		Assert.Equal(16, TestScene.Sounds.Select(s => s.clip.name).Distinct().Count());
+		Assert.Equal(0f, TestScene.Sound("c2").spatialBlend);
 		TimeScaleController.instance.TimeScale();
 		Engine.Step();
-		Assert.Equal(0.6f, Src("c2").pitch, 0.001f);
-		Assert.Equal(1.2f, Src("c16").pitch);
+		Assert.Equal(0.6f, TestScene.Sound("c2").pitch, 0.001f);
+		Assert.Equal(1.2f, TestScene.Sound("c16").pitch);
 	}
 }

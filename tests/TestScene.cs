@@ -1,4 +1,5 @@
 using System.IO;
+using System.Linq;
 using UnityEngine;
 using UnityEngine.Advertisements;
 using UnityEngine.SceneManagement;
@@ -46,6 +47,13 @@ static class TestScene
 		var root = GameObject.Find(slash < 0 ? path : path.Substring(0, slash)).transform;
 		return (slash < 0 ? root : root.Find(path.Substring(slash + 1))).GetComponent<T>();
 	}
+
+	/// <summary>
+	/// The audio pool's sources, and the one holding the named placeholder clip.
+	/// </summary>
+	public static AudioSource[] Sounds => GameObject.Find("Audio").GetComponentsInChildren<AudioSource>();
+
+	public static AudioSource Sound(string clip) => Sounds.FirstOrDefault(s => s.clip?.name == clip);
 
 	public static void Click(string path)
 	{

@@ -9,7 +9,7 @@ public class WeaponTests
 
 	static Button Slot(int i) => TestScene.Get<Button>(A + i);
 	static string Count(int i) => TestScene.Get<Text>(A + i + "/Count").text;
-	static bool Played(string clip) => GameObject.Find("Audio").GetComponentsInChildren<AudioSource>().Any(s => s.clip?.name == clip && s.isPlaying);
+	static bool Played(string clip) => TestScene.Sounds.Any(s => s.clip?.name == clip && s.isPlaying);
 	static void Frames(int n) { for (; n > 0; n--) Engine.Step(); }
 	static void Mouse(Vector3 world, bool held = true) => Input.SetMouse(TestScene.ScreenPoint(world), held);
 

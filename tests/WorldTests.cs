@@ -12,8 +12,6 @@ public class WorldTests
 		Assert.Equal(e.z, a.z, 2);
 	}
 
-	static AudioSource Sound(string clip) => GameObject.Find("Audio").GetComponentsInChildren<AudioSource>().First(s => s.clip?.name == clip);
-
 	static float SurfaceAt(float x) => Water.instance.GetYInfo(new Vector3(x, 0, 0)).x;
 
 	static Transform Find(string name) => GameObject.Find(name).transform;
@@ -207,7 +205,7 @@ public class WorldTests
 		TestScene.Load();
 		TestScene.Get<AE_FX>("SuckerShip").PlayFX();
 		Near(new Vector3(-7, 6, 0), Find("Explosion(Clone)").position);
-		var bang = Sound("SuckerShipBang");
+		var bang = TestScene.Sound("SuckerShipBang");
 		Assert.True(bang.isPlaying);
 		Near(new Vector3(-7, 6, 0), bang.transform.position);
 	}
@@ -217,7 +215,7 @@ public class WorldTests
 	{
 		TestScene.Load();
 		TestScene.Get<AE_PlaySound>("SpungeShip").PlaySound();
-		var beep = Sound("BombBeep");
+		var beep = TestScene.Sound("BombBeep");
 		Assert.True(beep.isPlaying);
 		Assert.Equal(0, beep.spatialBlend);
 	}
@@ -239,7 +237,7 @@ public class WorldTests
 		var crate = GameObject.Find("Crate");
 		crate.GetComponent<AE_SendMessage>().Message("BreakOpen");
 		Assert.False(crate.activeSelf);
-		Assert.True(Sound("CrateBreak").isPlaying);
+		Assert.True(TestScene.Sound("CrateBreak").isPlaying);
 		Near(new Vector3(9, 7, 0), Find("Pickup(Clone)").position);
 	}
 
