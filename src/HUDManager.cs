@@ -20,7 +20,7 @@ public class HUDManager : MonoBehaviour
 	/// One screen object per Screen value, in enum order; only the current one is active.
 	/// </summary>
 	public GameObject[] screens;
-	public Screen currentScreen = Screen.Game;
+	public Screen currentScreen = Screen.Start;
 	Screen previousScreen;
 
 	void Awake()

@@ -274,12 +274,24 @@ public static class MainScene
 		credits.AddComponent<CreditsScreen>();
 		Button(credits.transform, "Back");
 
-		hud.screens = new[] {
-			Child(canvas.transform, "StartScreen"), game, over, Child(canvas.transform, "SettingsScreen"),
-			Child(canvas.transform, "PrizeScreen"), Child(canvas.transform, "PausedScreen"), characters, credits,
-		};
+		var start = Child(canvas.transform, "StartScreen");
+		Button(start.transform, "Play").onClick.AddListener(() => GameManager.instance.StartGame());
+		Button(start.transform, "Characters").onClick.AddListener(() => hud.GoToScreen(HUDManager.Screen.Character));
+
+		var settings = Child(canvas.transform, "SettingsScreen");
+		Button(settings.transform, "Sound").onClick.AddListener(() => AudioManager.instance.EnableSound(!AudioManager.instance.IsSoundEnabled()));
+		Button(settings.transform, "Credits").onClick.AddListener(() => hud.GoToScreen(HUDManager.Screen.Credits));
+		Button(settings.transform, "Back").onClick.AddListener(() => hud.GoToScreen(HUDManager.Screen.GameOver));
+
+		var prize = Child(canvas.transform, "PrizeScreen");
+		Button(prize.transform, "Back").onClick.AddListener(() => hud.GoToScreen(HUDManager.Screen.GameOver));
+
+		var paused = Child(canvas.transform, "PausedScreen");
+		Button(paused.transform, "Resume").onClick.AddListener(() => GameManager.instance.ResumeGame());
+
+		hud.screens = new[] { start, game, over, settings, prize, paused, characters, credits };
 		foreach (var screen in hud.screens) {
-			screen.SetActive(screen == game);
+			screen.SetActive(screen == start);
 		}
 	}
 

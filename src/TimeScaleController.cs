@@ -1,7 +1,7 @@
 using UnityEngine;
 
 /// <summary>
-/// Slow motion for slowDuration seconds of real time.
+/// Slow motion for slowDuration seconds of real time; paused time does not count.
 /// </summary>
 public class TimeScaleController : MonoBehaviour
 {
@@ -10,7 +10,7 @@ public class TimeScaleController : MonoBehaviour
 	public bool timescaling;
 	public float slowTimeScale = 0.5f;
 	public float slowDuration = 10f;
-	float endTime;
+	float timeLeft;
 
 	void Awake()
 	{
@@ -21,14 +21,18 @@ public class TimeScaleController : MonoBehaviour
 	{
 		timescaling = true;
 		Time.timeScale = slowTimeScale;
-		endTime = Time.unscaledTime + slowDuration;
+		timeLeft = slowDuration;
 		AudioManager.instance.PlaySoundEffect(AudioManager.SoundType.TimeDown);
 		Armory.instance.ActivatePowerupTimer(Armory.PowerupType.TimeScale, slowDuration);
 	}
 
 	void Update()
 	{
-		if (timescaling && Time.unscaledTime >= endTime) {
+		if (!timescaling || GameManager.paused) {
+			return;
+		}
+		timeLeft -= Time.unscaledDeltaTime;
+		if (timeLeft <= 0) {
 			timescaling = false;
 			Time.timeScale = 1f;
 			AudioManager.instance.PlaySoundEffect(AudioManager.SoundType.TimeUp);

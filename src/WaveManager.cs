@@ -19,7 +19,7 @@ public class WaveManager : MonoBehaviour
 
 	void Update()
 	{
-		if (GameManager.paused || GameManager.gameOver) {
+		if (!GameManager.gameStarted || GameManager.paused || GameManager.gameOver) {
 			return;
 		}
 

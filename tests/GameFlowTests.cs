@@ -17,16 +17,6 @@ public class GameFlowTests
 	}
 
 	[Fact]
-	public void PauseButtonShowsThePausedScreen()
-	{
-		TestScene.Load();
-		TestScene.Click("Canvas/GameScreen/PauseButton");
-		Engine.Step();
-		Assert.True(GameManager.paused);
-		Assert.Equal(HUDManager.Screen.Paused, HUDManager.instance.currentScreen);
-	}
-
-	[Fact]
 	public void DryTankEndsTheGameAndRestartShowsTheNewGamesOwnScores()
 	{
 		TestScene.Load();

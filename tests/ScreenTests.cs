@@ -8,7 +8,7 @@ using H = HUDManager.Screen;
 
 public class ScreenTests
 {
-	const string G = "Canvas/GameScreen/", O = "Canvas/GameOverScreen/", B = O + "ButtonBG/", C = "Canvas/CharacterScreen/";
+	const string G = "Canvas/GameScreen/", O = "Canvas/GameOverScreen/", B = O + "ButtonBG/", C = "Canvas/CharacterScreen/", S = "Canvas/StartScreen/";
 
 	static string T(string path) => TestScene.Get<Text>(path).text;
 	static bool On(string path) => TestScene.Get<Transform>(path).gameObject.activeSelf;
@@ -22,6 +22,55 @@ public class ScreenTests
 	}
 
 	static void Go(H screen) => HUDManager.instance.GoToScreen(screen);
+
+	[Fact]
+	public void ScreenButtonsLeadFromStartThroughPauseToSettingsCreditsAndPrize()
+	{
+		TestScene.Load(false);
+		TestScene.Step(0.5f);
+		Assert.False(GameManager.gameStarted);
+		Assert.Equal(0f, WaveManager.instance.waveTimeNormalized);
+		TestScene.Click(S + "Characters");
+		Assert.Equal(H.Character, Shown);
+		TestScene.Click(C + "Buttons/Back");
+		TestScene.Click(S + "Play");
+		Assert.True(GameManager.gameStarted);
+		Assert.Equal(H.Game, Shown);
+
+		TestScene.Click("Canvas/GameScreen/Armory/Slot2");
+		TestScene.Click(G + "PauseButton");
+		Engine.Step();
+		Assert.Equal(H.Paused, Shown);
+		var wave = WaveManager.instance.waveTimeNormalized;
+		TestScene.Step(12);
+		Assert.True(TimeScaleController.instance.timescaling);
+		TestScene.Click("Canvas/PausedScreen/Resume");
+		Assert.False(GameManager.paused);
+		Assert.Equal(H.Game, Shown);
+		Assert.Equal(wave, WaveManager.instance.waveTimeNormalized);
+		TestScene.Step(10);
+		Assert.True(WaveManager.instance.waveTimeNormalized > wave);
+		Assert.False(TimeScaleController.instance.timescaling);
+
+		GameData.AddTokens(100);
+		Over();
+		TestScene.Click(O + "SettingsButton");
+		TestScene.Click("Canvas/SettingsScreen/Sound");
+		Assert.False(AudioManager.instance.IsSoundEnabled());
+		TestScene.Click("Canvas/SettingsScreen/Credits");
+		TestScene.Click("Canvas/CreditsScreen/Back");
+		Assert.Equal(H.Settings, Shown);
+		TestScene.Click("Canvas/SettingsScreen/Back");
+		TestScene.Click(B + "PrizeButtonRoot/PrizeButton");
+		Assert.Equal(H.Prize, Shown);
+		TestScene.Click("Canvas/PrizeScreen/Back");
+		Assert.Equal(H.GameOver, Shown);
+		TestScene.Click(O + "RestartButton");
+		Engine.Step();
+		Assert.Equal(H.Game, Shown);
+		Assert.True(GameManager.gameStarted);
+		Assert.Equal(0f, AudioListener.volume);
+	}
 
 	[Fact]
 	public void HudShowsScoreTokensWaterAndLevelProgress()
@@ -176,8 +225,8 @@ public class ScreenTests
 	[Fact]
 	public void CharacterScreenPagesWithWrapAndBackOrEscapeReselectTheSaved()
 	{
-		TestScene.Load();
-		Go(H.Character);
+		TestScene.Load(false);
+		TestScene.Click(S + "Characters");
 		Assert.Equal("monkey", T(C + "Text"));
 		Assert.True(On(C + "Buttons/Use"));
 		TestScene.Click(C + "Buttons/Next");
@@ -194,7 +243,7 @@ public class ScreenTests
 		Assert.Equal(9, CharacterSelection.instance.GetCurrent());
 		Assert.False(On("Player/viking"));
 
-		Go(H.Character);
+		TestScene.Click(S + "Characters");
 		TestScene.Click(C + "Buttons/Next");
 		Input.PressKey(KeyCode.Escape);
 		Engine.Step();
@@ -205,8 +254,8 @@ public class ScreenTests
 	[Fact]
 	public void CharacterPurchaseFailsDefersOrSucceedsAndUseSavesTheChoice()
 	{
-		TestScene.Load();
-		Go(H.Character);
+		TestScene.Load(false);
+		TestScene.Click(S + "Characters");
 		TestScene.Click(C + "Buttons/Next");
 		var seen = "";
 		Action<string, Global.SKPaymentTransactionState> watch = (p, s) => seen += T(C + "TransactionStatus/Text") + Btn(C + "Buttons/Back").interactable + ";";

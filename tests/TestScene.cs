@@ -11,11 +11,12 @@ using Xunit;
 
 /// <summary>
 /// Starts a test as the program starts: a new data folder on the device, the services' answers
-/// back to their defaults, a 1920x1080 screen, and the game's scene loaded and stepped once.
+/// back to their defaults, a 1920x1080 screen, and the game's scene loaded and stepped once; unless
+/// told not to, the round is begun with the Start screen's Play button.
 /// </summary>
 static class TestScene
 {
-	public static void Load()
+	public static void Load(bool play = true)
 	{
 		Engine.Reset();
 		Application.persistentDataPath = Directory.CreateTempSubdirectory("game-test").FullName;
@@ -29,6 +30,10 @@ static class TestScene
 		SceneManager.RegisterScene(MainScene.sceneName, MainScene.Build);
 		SceneManager.LoadScene(MainScene.sceneName);
 		Engine.Step();
+		if (play) {
+			Click("Canvas/StartScreen/Play");
+			Engine.Step();
+		}
 	}
 
 	public static void Step(float seconds)

@@ -194,9 +194,40 @@ public class WeaponTests
 		bomb.gameObject.SendMessage("OnReleased");
 		TestScene.Step(0.5f);
 		Assert.True(bomb.transform.position.y < 6);
+	}
+
+	[Fact]
+	public void PressedBombIsDraggedAndFlickedOutOfViewForPointsWithoutFiringTheBeam()
+	{
+		TestScene.Load();
+		TestScene.Click(A + 0);
+		var bomb = Drop();
+		Mouse(bomb.transform.position);
+		Engine.Step();
+		Mouse(new Vector3(0, 4, 0));
+		Engine.Step();
+		Assert.True(bomb.held);
+		Assert.False(BeamLazer.instance.beamOn);
+		Assert.Equal(new Vector3(0, 4, 0), bomb.transform.position);
+		Mouse(new Vector3(2, 4, 0));
+		Engine.Step();
+		Mouse(new Vector3(2, 4, 0), false);
+		Engine.Step();
+		Assert.False(bomb.held);
+		Assert.True(Played("Flick"));
+		TestScene.Step(0.5f);
+		Assert.False(bomb.gameObject.activeSelf);
+		Assert.Equal(25, GameData.GetScore());
+		Assert.True(GameData.GetBombTipShown());
+		Assert.Equal(1f, Time.timeScale);
+		Assert.Equal(100f, WaterVolume.remainingWater);
+
 		WaterVolume.instance.LoseWater(100, 1000);
 		TestScene.Step(0.2f);
-		bomb.gameObject.SendMessage("OnGrabbed");
+		bomb = Drop();
+		Mouse(bomb.transform.position);
+		Engine.Step();
+		Assert.False(bomb.held);
 		Assert.False(bomb.rBody.isKinematic);
 	}
 }
