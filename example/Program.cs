@@ -85,6 +85,8 @@ static class Program
 		} else if (t > 8 * FPS + 15 && t <= 8 * FPS + 25) {
 			// Dragged to the right, half a unit a frame, then let go.
 			Input.SetMouse(ScreenPoint(grabbed.transform.position + new Vector3(0.5f, 0, 0)), t < 8 * FPS + 25);
+		} else if (t == 9 * FPS) {
+			Console.WriteLine("  bomb " + (grabbed.gameObject.activeSelf ? "still here" : "gone") + ", bomb tip " + (GameObject.Find("BombTip") ? "shown" : "gone") + ", time scale " + Time.timeScale);
 		}
 		if (!adTaken && GameObject.Find("WaterAd")) {
 			adTaken = true;
