@@ -54,8 +54,8 @@ static class Program
 
 	/// <summary>
 	/// The scripted player, by frame of the round: a click that drops a brick into the water, a tap
-	/// on the beam's slot, the beam held on the sucker ship and then on the sponge, a pause and a
-	/// resume, a bomb dropped through the ship's animation event every four seconds, the first
+	/// on the beam's slot, the beam held on the sucker ship, on the sponge and on the crate, a press
+	/// on the pickup that it drops, a pause and a resume, a bomb dropped through the ship's animation event every four seconds, the first
 	/// grabbed and flicked out of view, and the water ad taken the first time it is offered.
 	/// </summary>
 	static void Play(int t)
@@ -69,6 +69,13 @@ static class Program
 			Input.SetMouse(ScreenPoint(new Vector3(-7, 6, 0)), true);
 		} else if (t >= 4 * FPS && t < 5 * FPS && GameObject.Find("Spunge")) {
 			Input.SetMouse(ScreenPoint(GameObject.Find("Spunge").transform.position), true);
+		} else if (t >= 5 * FPS && t < 5 * FPS + 20 && GameObject.Find("Crate")) {
+			Input.SetMouse(ScreenPoint(GameObject.Find("Crate").transform.position), true);
+		} else if (t == 5 * FPS + 40 && GameObject.Find("Pickup(Clone)")) {
+			Console.WriteLine("  crate broken, pickup tip " + (GameObject.Find("PickupTip") ? "shown" : "gone") + ": press the pickup, tokens " + GameData.playerTokens);
+			Input.SetMouse(ScreenPoint(GameObject.Find("Pickup(Clone)").transform.position), true);
+		} else if (t == 5 * FPS + 41) {
+			Console.WriteLine("  pickup " + (GameObject.Find("Pickup(Clone)") ? "still here" : "gone") + ", pickup tip " + (GameObject.Find("PickupTip") ? "shown" : "gone") + ", tokens " + GameData.playerTokens);
 		} else if (t == 6 * FPS) {
 			Tap("Canvas/GameScreen/PauseButton");
 		} else if (t == 7 * FPS) {

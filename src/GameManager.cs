@@ -65,8 +65,9 @@ public class GameManager : MonoBehaviour
 	}
 
 	/// <summary>
-	/// A press on a live bomb grabs it; it follows the pointer and is thrown with the pointer's
-	/// last velocity on release. The beam does not fire while a bomb is held.
+	/// A press on a pickup collects it. A press on a live bomb grabs it; it follows the pointer
+	/// and is thrown with the pointer's last velocity on release. The beam does not fire while a
+	/// bomb is held.
 	/// </summary>
 	void UpdateBombGrab()
 	{
@@ -78,6 +79,11 @@ public class GameManager : MonoBehaviour
 
 		if (pressed && !heldBomb) {
 			foreach (Collider2D col in Physics2D.OverlapCircleAll(pointer, 0)) {
+				Pickup pickup = col.GetComponent<Pickup>();
+				if (pickup) {
+					pickup.Collect();
+					break;
+				}
 				Bomb bomb = col.GetComponent<Bomb>();
 				if (bomb) {
 					bomb.gameObject.SendMessage("OnGrabbed");

@@ -42,6 +42,8 @@ public static class MainScene
 
 		var pickup = Sprite(prefabs.transform, "Pickup").gameObject;
 		pickup.AddComponent<Rigidbody2D>();
+		pickup.AddComponent<BoxCollider2D>();
+		pickup.AddComponent<Pickup>();
 		Root("PickupSpawner").AddComponent<PickupSpawner>().pickup = pickup;
 		Root("TimeScaleController").AddComponent<TimeScaleController>();
 		Root("WaveManager").AddComponent<WaveManager>();

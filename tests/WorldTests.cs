@@ -228,6 +228,12 @@ public class WorldTests
 		var pickup = Find("Pickup(Clone)");
 		Near(new Vector3(-7, 6, 0), pickup.position);
 		Assert.Equal(5, pickup.GetComponent<Rigidbody2D>().velocity.y);
+		Assert.True(GameObject.Find("PickupTip"));
+		// Left alone, it falls out of view and is lost with its tip.
+		TestScene.Step(3);
+		Assert.False(GameObject.Find("Pickup(Clone)"));
+		Assert.False(GameObject.Find("PickupTip"));
+		Assert.Equal(0, GameData.playerTokens);
 	}
 
 	[Fact]
@@ -239,6 +245,27 @@ public class WorldTests
 		Assert.False(crate.activeSelf);
 		Assert.True(TestScene.Sound("CrateBreak").isPlaying);
 		Near(new Vector3(9, 7, 0), Find("Pickup(Clone)").position);
+	}
+
+	[Fact]
+	public void PressedPickupGivesATokenAndAPressBesideItNothing()
+	{
+		TestScene.Load();
+		GameObject.Find("Crate").GetComponent<AE_SendMessage>().Message("BreakOpen");
+		Engine.Step();
+		var pickup = Find("Pickup(Clone)");
+		Input.SetMouse(TestScene.ScreenPoint(pickup.position + new Vector3(2, 0, 0)), true);
+		Engine.Step();
+		Assert.True(pickup.gameObject);
+		Assert.Equal(0, GameData.playerTokens);
+		Input.SetMouse(Vector3.zero, false);
+		Engine.Step();
+		Input.SetMouse(TestScene.ScreenPoint(pickup.position), true);
+		Engine.Step();
+		Assert.False(pickup.gameObject);
+		Assert.False(GameObject.Find("PickupTip"));
+		Assert.True(TestScene.Sound("TokenPickup").isPlaying);
+		Assert.Equal("1", TestScene.Get<Text>("Canvas/GameScreen/Token/Text").text);
 	}
 
 	[Fact]
