@@ -14,6 +14,7 @@ static class Program
 {
 	const int FPS = 60;
 	const string Start = "Canvas/StartScreen/", Characters = "Canvas/CharacterScreen/", Settings = "Canvas/SettingsScreen/";
+	const string Over = "Canvas/GameOverScreen/ButtonBG/";
 	static int frame;
 	static HUDManager.Screen shown;
 	static bool adTaken;
@@ -45,7 +46,14 @@ static class Program
 		Print(frame - round);
 		Console.WriteLine(GameManager.gameOver ? "Game over." : "Frame limit reached.");
 
-		// After the round: the settings, the sound turned off, the credits and back.
+		// After the round: the first present's 100 tokens win a prize; then the settings, the sound
+		// turned off, the credits and back.
+		Taps(Over + "PresentButtonRoot/PresentButton");
+		Console.WriteLine("  tokens " + GameData.playerTokens + ", prize button: " + Text(Over + "PrizeButtonRoot/PrizeButton/Text"));
+		Taps(Over + "PrizeButtonRoot/PrizeButton");
+		Console.WriteLine("  " + Text("Canvas/PrizeScreen/Text") + ", tokens " + GameData.playerTokens);
+		Taps("Canvas/PrizeScreen/Back");
+		Console.WriteLine("  prize button: " + Text(Over + "PrizeButtonRoot/PrizeButton/Text"));
 		Taps("Canvas/GameOverScreen/SettingsButton", Settings + "Sound");
 		Console.WriteLine("  sound on: " + AudioManager.instance.IsSoundEnabled());
 		Taps(Settings + "Credits", "Canvas/CreditsScreen/Back", Settings + "Back");

@@ -286,6 +286,8 @@ public static class MainScene
 		Button(settings.transform, "Back").onClick.AddListener(() => hud.GoToScreen(HUDManager.Screen.GameOver));
 
 		var prize = Child(canvas.transform, "PrizeScreen");
+		prize.AddComponent<PrizeScreen>();
+		Label(prize.transform, "Text");
 		Button(prize.transform, "Back").onClick.AddListener(() => hud.GoToScreen(HUDManager.Screen.GameOver));
 
 		var paused = Child(canvas.transform, "PausedScreen");

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using UnityEngine;
 using UnityEngine.Advertisements;
 using UnityEngine.UI;
@@ -14,6 +15,7 @@ public class ScreenTests
 	static bool On(string path) => TestScene.Get<Transform>(path).gameObject.activeSelf;
 	static Button Btn(string path) => TestScene.Get<Button>(path);
 	static H Shown => HUDManager.instance.currentScreen;
+	static int Unlocked() => Enumerable.Range(0, CharacterSelection.instance.GetCharacterCount()).Count(GameData.GetCharacterUnlocked);
 
 	static void Over()
 	{
@@ -153,23 +155,39 @@ public class ScreenTests
 	}
 
 	[Fact]
-	public void FirstPresentGives100AndUnlocksThePrizeThenThePresentWaitsSixHours()
+	public void FirstPresentGives100ThatWinALockedCharacterThenThePresentWaitsSixHours()
 	{
 		TestScene.Load();
+		Achievements.progress.Clear();
 		Over();
 		TestScene.Click(B + "PresentButtonRoot/PresentButton");
 		Assert.Equal("You got 100", T(O + "PresentDisplay/PresentTextReward"));
 		Assert.Equal("100", T(O + "ScoreRoot/Token/Text"));
 		Assert.False(On(B + "PresentButtonRoot/PresentButton"));
 		Assert.Equal("Win a prize", T(B + "PrizeButtonRoot/PrizeButton/Text"));
+		int unlocked = Unlocked();
 		TestScene.Click(B + "PrizeButtonRoot/PrizeButton");
 		Assert.Equal(H.Prize, Shown);
+		Assert.StartsWith("You won ", T("Canvas/PrizeScreen/Text"));
+		Assert.Equal(1, Achievements.progress[AchievmentId.unlockbronze]);
+		TestScene.Click("Canvas/PrizeScreen/Back");
+		Assert.Equal("100 to go", T(B + "PrizeButtonRoot/PrizeButton/Text"));
 
 		GameManager.instance.Restart();
 		Engine.Step();
+		Assert.Equal(0, GameData.playerTokens);
+		Assert.Equal(unlocked + 1, Unlocked());
 		Over();
 		Assert.False(Btn(B + "PresentButtonRoot/PresentButton").interactable);
 		Assert.Equal("5h 59m", T(B + "PresentButtonRoot/PresentButton/Text"));
+
+		for (int i = 0; i < CharacterSelection.instance.GetCharacterCount(); i++) {
+			GameData.SetCharacterUnlocked(i);
+		}
+		GameData.AddTokens(100);
+		Go(H.Prize);
+		Assert.Equal("No prize left: every character is unlocked", T("Canvas/PrizeScreen/Text"));
+		Assert.Equal(100, GameData.playerTokens);
 	}
 
 	[Fact]
