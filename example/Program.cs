@@ -63,8 +63,9 @@ static class Program
 	/// <summary>
 	/// The scripted player, by frame of the round: a click that drops a brick into the water, a tap
 	/// on the beam's slot, the beam held on the sucker ship, on the sponge and on the crate, a press
-	/// on the pickup that it drops, a pause and a resume, a bomb dropped through the ship's animation event every four seconds, the first
-	/// grabbed and flicked out of view, and the water ad taken the first time it is offered.
+	/// on the pickup that it drops, a pause and a resume, a bomb dropped through the ship's
+	/// animation event every four seconds, the first grabbed and flicked out of view, and the water
+	/// ad taken the first time it is offered.
 	/// </summary>
 	static void Play(int t)
 	{
