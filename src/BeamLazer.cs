@@ -222,7 +222,7 @@ public class BeamLazer : MonoBehaviour
 				
 				beamSmoke.Play();
 			}
-			else if(beamOn == true)
+			else if(beamOn == true && touch.phase != TouchPhase.Ended)
 			{
 				GameManager.instance.lastTouchTime = Time.time;
 				GameManager.instance.lastTouchPos = Camera.main.ScreenToWorldPoint(Input.GetTouch(0).position);

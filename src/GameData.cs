@@ -33,7 +33,7 @@ public class GameData{
 	
 	private const uint MAGIC_NONCE = 0xD0D0F00D;
 	private const ushort VERSION_MAJOR = 0;
-	private const ushort VERSION_MINOR = 3;
+	private const ushort VERSION_MINOR = 4;
 	
 	internal static string androidSavePath = null;
 	
@@ -409,6 +409,7 @@ public class GameData{
 		for(int i=0; i<(int)TrackedKillType.Count; i++){
 			bout.Write(kills[i]);
 		}
+		bout.Write(playerXP);
 		
 		//write footer
 		bout.Write(MAGIC_NONCE);
@@ -477,6 +478,12 @@ public class GameData{
 			for(i=0; i<(int)TrackedKillType.Count; i++){
 				kills[i] = bin.ReadInt32();
 			}
+		}
+		
+		// Player XP exists only from minor 4; the level follows from it.
+		if(versionMinor >= 4) {
+			playerXP = bin.ReadInt32();
+			playerLevel = LevelTable.GetLevelForXP(playerXP);
 		}
 		
 		//load footer

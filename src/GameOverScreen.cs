@@ -203,6 +203,8 @@ public class GameOverScreen : MonoBehaviour
 		else
 		{
 			adButton.interactable = Advertisement.IsReady(kRewardedVideoZoneId);
+			adButtonImage.color = adButton.interactable ? Color.white : disabledImageColor;
+			adButtonGlow.enabled = adButton.interactable;
 		}
 
 		Analytics.AdvertisingEvent(kRewardedVideoZoneId, result.ToString());

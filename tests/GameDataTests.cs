@@ -100,7 +100,7 @@ public class GameDataTests
 		GameData.AddTokens(5);
 		GameData.Save();
 		var good = File.ReadAllBytes(p + ".dat");
-		foreach (var (i, v) in new[] { (6, 4), (0, 0), (6, 2) }) {
+		foreach (var (i, v) in new[] { (6, 5), (0, 0), (6, 2) }) {
 			var b = (byte[])good.Clone();
 			b[i] = (byte)v;
 			File.WriteAllBytes(p + ".dat", b);
@@ -132,7 +132,10 @@ public class GameDataTests
 		Assert.Equal(0, TestScene.Get<CharacterSelection>("Player").GetCurrent());
 		Assert.True(File.Exists(Dir + "/savegame.dat"));
 		PlayerPrefs.SetInt("Player_Tokens", 1);
+		GameData.playerXP = GameData.playerLevel = 0;
 		Restart();
 		Assert.Equal(70, GameData.playerTokens);
+		Assert.Equal(300, GameData.playerXP);
+		Assert.Equal(2, GameData.playerLevel);
 	}
 }

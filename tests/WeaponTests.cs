@@ -123,6 +123,9 @@ public class WeaponTests
 		Frames(10);
 		Assert.False(crate.activeSelf);
 		Assert.NotNull(GameObject.Find("Pickup(Clone)"));
+		Input.SetTouches(new Touch { position = TestScene.ScreenPoint(crate.transform.position), phase = TouchPhase.Ended });
+		Engine.Step();
+		Assert.False(beam.beamRenderer.gameObject.activeSelf);
 	}
 
 	static Bomb Drop()
