@@ -346,11 +346,11 @@ public class BeamLazer : MonoBehaviour
 					spunge.Damage();
 				}
 
-				CratePickup BeamLazerable = hitInfo.transform.root.GetComponentInChildren<CratePickup>();
+				CratePickup crate = hitInfo.transform.root.GetComponentInChildren<CratePickup>();
 
-				if (BeamLazerable)
+				if (crate)
 				{
-					BeamLazerable.BreakOpen();
+					crate.BreakOpen();
 				}
 
 				nextBeamDamage = Time.unscaledTime + beamDamageRate;

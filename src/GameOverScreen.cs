@@ -87,10 +87,10 @@ public class GameOverScreen : MonoBehaviour
 		// Image in hierarchy order.
 		adButtonImage = adButton.GetComponentsInChildren<Image>()[1];
 
-		var adRoot = buttonBGRoot.Find("PrizeButtonRoot/PrizeButton");
-		prizeButton = adRoot.GetComponent<Button>();
-		prizeText = adRoot.GetComponentInChildren<Text>();
-		prizeButtonImage = adRoot.GetComponentsInChildren<Image>()[1];
+		var prizeRoot = buttonBGRoot.Find("PrizeButtonRoot/PrizeButton");
+		prizeButton = prizeRoot.GetComponent<Button>();
+		prizeText = prizeRoot.GetComponentInChildren<Text>();
+		prizeButtonImage = prizeRoot.GetComponentsInChildren<Image>()[1];
 
 		var presentRoot = buttonBGRoot.Find("PresentButtonRoot/PresentButton");
 		presentButton = presentRoot.GetComponent<Button>();
