@@ -147,7 +147,7 @@ public class Armory : MonoBehaviour {
 
 		// Order must match the PowerupType values 0 to 3.
 		System.Action[] storeActions = { UseLazer, UseFireRate, UseTimeScale, UseWaterPickup };
-		storeActions[((int)type)].Invoke();
+		storeActions[(int)type].Invoke();
 	}
 
 	public void UseTimeScale()
@@ -167,7 +167,7 @@ public class Armory : MonoBehaviour {
 
 	public void UseWaterPickup()
 	{
-		GameScreen.DisplayWaterChange(System.String.Concat("+",10));
+		GameScreen.DisplayWaterChange("+" + 10);
 		// The timer lasts only 1.5 seconds, but it still blocks repeat taps.
 		WaterVolume.instance.ReturnWater (POWERUP_USE_TIME, POWERUP_USE_TIME);
 		AudioManager.instance.PlaySoundEffect (AudioManager.SoundType.WaterPickup, Vector3.zero);

@@ -13,7 +13,7 @@ public static class AspectRatio {
 	/// </summary>
 	public static Vector2 GetAspectRatio(int x, int y)
 	{	
-		float res = (float)x /  (float)y;
+		float res = (float)x /  y;
 		int i = 0;
 		while (true) {
 			i++;
@@ -40,7 +40,7 @@ public static class AspectRatio {
 	
 	public static Vector2 GetAspectRatio(int x, int y, bool debug)
 	{	
-		float res = (float)x /  (float)y;
+		float res = (float)x /  y;
 		int i = 0;
 		while (true) {
 			i++;

@@ -50,7 +50,7 @@ public class AspectTransformOffset : MonoBehaviour {
 		scaleRelative = scaleDelta / -0.1875f;
 		scaleConst = sixteenNine.scale - scaleRelative * 0.5625f;	
 
-		UpdateState ((float)Screen.width/(float)Screen.height);
+		UpdateState ((float)Screen.width/Screen.height);
 
 		// Not unsubscribed, so the handler is still called after this object is destroyed.
 		CameraManager.instance.onAspectRatioChanged += UpdateState;

@@ -94,7 +94,7 @@ public class GameData{
 	}
 	
 	public static void ClearFlag(GameFlag flag){
-		flags &= (uint)~((uint)flag);
+		flags &= ~(uint)flag;
 	}
 
 	public static void SetFlag(GameFlag flag, bool state){

@@ -61,7 +61,7 @@ public class GameManager : MonoBehaviour
 		if (!gameOver && WaterVolume.waterEmpty) {
 			gameOver = true;
 		}
-		UpdateBombGrab();
+		UpdatePresses();
 	}
 
 	/// <summary>
@@ -69,7 +69,7 @@ public class GameManager : MonoBehaviour
 	/// and is thrown with the pointer's last velocity on release. The beam does not fire while a
 	/// bomb is held.
 	/// </summary>
-	void UpdateBombGrab()
+	void UpdatePresses()
 	{
 		bool touching = Input.touchCount > 0;
 		bool pressed = touching ? Input.GetTouch(0).phase == TouchPhase.Began : Input.GetMouseButtonDown(0);
